@@ -1,0 +1,64 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Highlighter : MonoBehaviour {
+    public Image image;
+    public Color lerpColor = Color.white;
+    public Color LerpToColor = Color.black;
+    public bool EnableScaleEffect;
+    public float TimeScale;
+    public Image GotiImage;
+    private Coroutine ScaleCoroutine;
+
+	// Use this for initialization
+	void Start () {
+	}
+	
+	// Update is called once per frame
+	void Update () {
+        if(!EnableScaleEffect)
+        {
+		    image.color = Color.Lerp(lerpColor, LerpToColor, Mathf.PingPong(Time.time, 1));
+        }
+	}
+
+    public void TurnOff()
+    {
+        image.enabled = false;
+        if(ScaleCoroutine!=null)
+        {
+            StopCoroutine(ScaleCoroutine);
+        }
+    }
+
+    public void TurnOn()
+    {
+        image.enabled = true;
+        StartCoroutine(ScaleEffect(TimeScale));
+    }
+
+    IEnumerator ScaleEffect(float timeScale)
+    {
+        while(image.enabled)
+        {
+            float i = 0.0f;
+            var o = new Vector3(1.2f,1.2f,1.2f);
+            image.rectTransform.localScale = o;
+            var a = new Vector3(2f, 2f, 2f);
+            image.rectTransform.localScale = a;
+            var b = new Vector3(1.2f, 1.2f, 1.2f);
+            image.rectTransform.localScale = b;
+            var c = new Vector3(0.6f, 0.6f, 0.6f);
+            image.rectTransform.localScale = c;
+            while (i <= 1.0f)
+            {
+                image.rectTransform.localScale = Vector3.Lerp(o, a, i);
+                GotiImage.rectTransform.localScale = Vector3.Lerp(b, c, i);
+                i += Time.deltaTime * timeScale;
+                yield return null;
+            }
+            image.rectTransform.localScale = a;
+        }
+    }
+}
