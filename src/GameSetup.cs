@@ -17,7 +17,7 @@ public class GameSetup : MonoBehaviour {
 	GameObject insentiate;
 	public Text[] NameTexts = new Text[4];
 	public Toggle[] PlayerCountToggles = new Toggle[3];
-	string hostAddress = "203.0.113.10";
+	public string hostAddress = "203.0.113.10";
 	public GameObject loading;
 	public GameObject connectionError;
 	public GameObject exitScreen;
@@ -38,7 +38,7 @@ public class GameSetup : MonoBehaviour {
 	public bool isHostofTable = false;
 	public InputField tableIdToJoin;
 
-	private string serverURL = "http://game-backend.example/ludo_supreme";
+	public string serverURL = "http://game-backend.example/ludo_supreme";
 	private string localURL= "192.168.1.117:8080";
 	private string loginURL = "/user/login";
 	private string loginDeatilURL = "/user/detail";
