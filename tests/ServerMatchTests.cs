@@ -32,11 +32,11 @@ public class ServerMatchTests
 	[Fact]
 	public void FourPlayersAreMatchedSeatedAndStarted()
 	{
-		GameServer.Start(18080, 14569);
+		Game.Server();
 		TestClient[] lobby = new TestClient[4];
 		for (int n = 0; n < 4; n++)
 		{
-			lobby[n] = new TestClient(14569);
+			lobby[n] = new TestClient(4569);
 			lobby[n].Send("CWHO|P" + n + "|" + n + "|");
 			lobby[n].Send("CPLAY|P" + n + "|" + n + "|0|4|500");
 			if (n == 2)

@@ -341,6 +341,14 @@ namespace UnityEngine
                         if (c is MonoBehaviour b && b.enabled && !b.destroyed) yield return b;
         }
 
+        internal static void Reset()
+        {
+            foreach (var g in Roots) DestroyTree(g);
+            routines.Clear();
+            Input.keys.Clear();
+            quit = false;
+        }
+
         internal static void Unload()
         {
             foreach (var g in Roots) if (!g.keep) DestroyTree(g);
