@@ -27,12 +27,26 @@ static class Game
         PlayerPrefs.Reload();
         SystemInfo.deviceUniqueIdentifier = deviceId;
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        if (!ready) { ready = true; Player.Setup(); return; }
-        Engine.Reset();
-        SceneManager.LoadScene(0);
-        Engine.Frame(0);
+        if (!ready) { ready = true; Player.Setup(); }
+        else
+        {
+            Engine.Reset();
+            SceneManager.LoadScene(0);
+            Engine.Frame(0);
+        }
+        Frames(0.05f);
     }
 
+    // From a fresh start through the guest login to the main menu, its Start run.
+    public static void Login(string prefs = "", string deviceId = "test-device")
+    {
+        Start(prefs, deviceId);
+        Do("click GuestButton");
+        Assert.True(Until(() => Scene == "MainMenu"));
+        Frames(0.1f);
+    }
+
+    public static string Scene { get { return SceneManager.GetActiveScene().name; } }
     public static string Do(string command) { return Commands.Run(command); }
     public static string Show() { return Commands.Run("show"); }
 
