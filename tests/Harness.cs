@@ -19,9 +19,11 @@ static class Game
     }
 
     // A fresh start in scene 0, from the given saved prefs ("Key=Value" lines) and device id.
-    public static void Start(string prefs = "", string deviceId = "test-device")
+    public static void Start(string prefs = "", string deviceId = "test-device", string fbUser = "", string fbFriends = "")
     {
         Server();
+        Facebook.Unity.FB.user = fbUser;
+        Facebook.Unity.FB.friends = fbFriends;
         PlayerPrefs.file = Path.GetTempFileName();
         File.WriteAllText(PlayerPrefs.file, prefs);
         PlayerPrefs.Reload();
@@ -38,9 +40,9 @@ static class Game
     }
 
     // From a fresh start through the guest login to the main menu, its Start run.
-    public static void Login(string prefs = "", string deviceId = "test-device")
+    public static void Login(string prefs = "", string deviceId = "test-device", string fbUser = "", string fbFriends = "")
     {
-        Start(prefs, deviceId);
+        Start(prefs, deviceId, fbUser, fbFriends);
         Do("click GuestButton");
         Assert.True(Until(() => Scene == "MainMenu"));
         Frames(0.1f);
