@@ -11,6 +11,7 @@ using Xunit;
 static class Game
 {
     static bool ready;
+    public static StringWriter Log;
 
     public static void Server()
     {
@@ -22,6 +23,8 @@ static class Game
     public static void Start(string prefs = "", string deviceId = "test-device", string fbUser = "", string fbFriends = "")
     {
         Server();
+        Log = new StringWriter();
+        Console.SetOut(TextWriter.Synchronized(Log));
         Facebook.Unity.FB.user = fbUser;
         Facebook.Unity.FB.friends = fbFriends;
         PlayerPrefs.file = Path.GetTempFileName();
