@@ -65,7 +65,8 @@ public static class Commands
         if (t == null) return name + " is not a button";
         var button = t.GetComponent<Button>();
         if (!Clickable(button)) return name + " is not clickable";
-        button.onClick.Invoke();
+        try { button.onClick.Invoke(); }
+        catch (Exception e) { Debug.LogException(e); }
         return "";
     }
 
