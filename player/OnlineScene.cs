@@ -51,6 +51,7 @@ static class OnlineScene
             {
                 var goti = Ui.Button(Names[p] + "Goti" + (g + 1), player, null).gameObject;
                 goti.tag = "Goti";
+                goti.GetComponent<Image>().raycastTarget = false;
                 goti.transform.localPosition = Homes[p] + new Vector3(g % 2 * 60, g / 2 * 60, 0);
                 var highlighter = goti.AddComponent<Highlighter>();
                 highlighter.image = Ui.Image(goti.name + "Glow", goti);
