@@ -211,10 +211,16 @@ namespace UnityEngine
         public Vector3 eulerAngles;
 
         public Transform parent { get { return _parent; } set { SetParent(value); } }
+        public Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
         public Vector3 position
         {
-            get { return _parent == null ? localPosition : _parent.position + localPosition; }
-            set { localPosition = _parent == null ? value : value - _parent.position; }
+            get { return _parent == null ? localPosition : _parent.position + Vector3.Scale(_parent.lossyScale, localPosition); }
+            set
+            {
+                if (_parent == null) { localPosition = value; return; }
+                Vector3 d = value - _parent.position, s = _parent.lossyScale;
+                localPosition = new Vector3(d.x / s.x, d.y / s.y, d.z / s.z);
+            }
         }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
