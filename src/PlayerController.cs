@@ -50,11 +50,11 @@ public class PlayerController : MonoBehaviour
     IEnumerator Roll()
     {
         yield return new WaitForSeconds(LudoManager.Instance.GetDiceWaitTime());
-        if (PlayGame.cheatActive)
-            yield return StartCoroutine(LudoManager.Instance.RollCheatDice(PlayGame.cheatValue));
-        else
-            yield return StartCoroutine(LudoManager.Instance.RollDice());
+        // The roll itself happens before the coroutine's first wait: show its face before the turn may pass.
+        Coroutine roll = StartCoroutine(PlayGame.cheatActive
+            ? LudoManager.Instance.RollCheatDice(PlayGame.cheatValue) : LudoManager.Instance.RollDice());
         DiceButton.GetComponent<Image>().sprite = LudoManager.Instance.GetDiceSprite();
+        yield return roll;
         if (IsCurrent() && LudoManager.values.LastOrDefault(v => v > 0) == 6)
             AllowRolling();
     }
