@@ -18,6 +18,7 @@ static class OnlineScene
     public static void Build()
     {
         var canvas = Ui.Obj("Canvas", null);
+        canvas.transform.localScale = Vector3.one * (1 / 37.8f); // one board square is one world unit, as in scene 2
         var board = Ui.Add<MultiplayerLudoGame>("Board", canvas);
         board.MapContainer = Ui.Obj("MapContainer", board.gameObject);
         board.MapNode = Ui.Image("MapNode", board.MapContainer).gameObject;
