@@ -10,11 +10,7 @@ public class LocalGameTests
     // Guest login, then the menu's player count, names ("" left empty) and play; the cheat on if asked.
     static void Play(int players, bool cheat, params string[] names)
     {
-        Game.Start();
-        Game.Frames(0.1f);
-        Game.Do("click GuestButton");
-        Assert.True(Game.Until(() => SceneManager.GetActiveScene().name == "MainMenu"));
-        Game.Frames(0.1f);
+        Game.Login();
         Game.Do("toggle Players" + players);
         for (int i = 0; i < names.Length; i++)
             if (names[i] != "") Game.Do("type Player" + (i + 1) + "Name " + names[i]);

@@ -50,11 +50,7 @@ public class OnlineGameTests
 
     static void Login(string name)
     {
-        Game.Start("Name=" + name, "dev-" + name);
-        Game.Frames(0.1f);
-        Click("GuestButton");
-        Assert.True(Until(() => On("CreateTable")));
-        Game.Frames(0.1f);
+        Game.Login("Name=" + name, "dev-" + name);
     }
 
     // Ann creates a table (seat 0); Bob sits at it (seat 1); the table starts with STURN|0.
