@@ -559,7 +559,6 @@ public class MultiplayerGoti : MonoBehaviour
                 }
                 i++;
             }
-            transform.position = _currentPosition.transform.position;
             _currentMapIndex = GetMapIndex();
             Debug.Log("currently at (before adding to map): " + _currentMapIndex);
             if (!_isOnWinningTrack)

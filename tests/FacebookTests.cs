@@ -12,7 +12,7 @@ public class FacebookTests
         GameSetup.instance.GetFriendsPlayingThisGame();
         string show = Game.Show();
         Assert.Contains("ProfilePicture <sprite>", show);
-        Assert.Equal(2, GameSetup.instance.contentPanel.childCount);
+        Assert.Equal(2, show.Split("FriendName").Length - 1);
         Assert.Contains("FriendName \"Bob\"", show);
         Assert.Contains("FriendName \"Cid\"", show);
         Assert.Contains("FriendPicture <sprite>", show);
@@ -22,7 +22,7 @@ public class FacebookTests
     public void SignedOutThereIsNoFriendsListAndNoPicture()
     {
         Game.Login("", "dev-fb2");
-        Assert.Equal(0, GameSetup.instance.contentPanel.childCount);
+        Assert.DoesNotContain("FriendName", Game.Show());
         Assert.Null(GameSetup.instance.profileImage.sprite);
         Assert.Contains("PlayOnline2 [button]", Game.Show());
     }

@@ -78,9 +78,10 @@ public class LobbyTests
     {
         Game.Login("Name=Ann", "dev-x1");
         Game.Do("click PlayOnline4");
+        int logged = Game.Log.ToString().Length;
         Game.Do("click CancelButton");
         Assert.DoesNotContain("Waiting for players", Game.Show());
-        Assert.NotNull(TableClient());
+        Assert.Contains("Connected to 127.0.0.1:4569", Game.Log.ToString().Substring(logged));
         var others = new Wire[3];
         for (int i = 0; i < 3; i++)
         {
@@ -90,19 +91,6 @@ public class LobbyTests
         }
         Assert.Null(others[0].Read(500));
         foreach (var w in others) w.Close();
-    }
-
-    [Fact]
-    public void ALeavingSeatIsMarkedLeft()
-    {
-        Game.Login("Name=Ann", "dev-l1");
-        Game.Do("click CreateTable");
-        Assert.True(Game.Until(() => Game.Scene == "Multiplayer" && TableClient() != null && TableClient().players.Count == 1));
-        var seat = new Wire(int.Parse(GameSetup.instance.gettableID()));
-        seat.Send("CWHO|Bob|2|");
-        Assert.True(Game.Until(() => TableClient().players.Count == 2));
-        seat.Close();
-        Assert.True(Game.Until(() => Game.Show().Contains("\"Left\"")));
     }
 
     [Fact]

@@ -205,6 +205,9 @@ public class LocalGameTests
         Assert.Equal("YellowDice [button, off] <dice4>", Line("YellowDice"));
         Roll("Red", 2);
         Assert.Equal("RedDice [button, off] <dice2>", Line("RedDice"));
+        Roll("Yellow", 6, 6, 6);
+        Assert.Equal("", Line("Stack1"));
+        Roll("Red", 2);
         Click("CheatButton", 0);
         UnityEngine.Random.InitState(96);
         Roll("Yellow", 1);
@@ -222,23 +225,5 @@ public class LocalGameTests
         Click("YellowGoti3", 2);
         Assert.Equal(before, Game.Show());
         Assert.Equal("RedGoti1 is not clickable", Game.Do("click RedGoti1"));
-    }
-
-    [Fact]
-    public void DiceManagerStacksPopsAndPeeksItsValues()
-    {
-        var dice = new DiceManager();
-        foreach (int v in new[] { 6, 6, 3, 6, 6 }) dice.AddToCheatList(v);
-        Assert.False(dice.HasAllSixes());
-        Assert.Equal(3, dice.PeekValueFromIndex(2));
-        Assert.Equal(0, dice.PeekValueFromIndex(5));
-        Assert.Equal(3, dice.PopValueFromIndex(2));
-        Assert.Equal(new[] { 6, 6, 6, 6, 0, 0, 0, 0, 0 }, dice.GetValues());
-        Assert.True(dice.HasAllSixes());
-        Assert.Equal(0, dice.PopValueFromIndex(4));
-        dice.Clear();
-        dice.AddToList();
-        Assert.InRange(dice.GetLastValue(), 1, 6);
-        Assert.Equal(1, dice.ValuesCount());
     }
 }

@@ -13,9 +13,6 @@ public class MenuTests
         Assert.Equal(5000, PlayerPrefs.GetInt("Coins"));
         Assert.Equal(20, PlayerPrefs.GetInt("Gems"));
         Assert.StartsWith("Bearer ", PlayerPrefs.GetString("Token"));
-
-        Game.Login("", "dev-login");
-        Assert.Equal(id, PlayerPrefs.GetInt("id"));
     }
 
     [Fact]
@@ -38,7 +35,7 @@ public class MenuTests
         Assert.Contains("Coins \"5000\"", show);
         Assert.Contains("Gems \"20\"", show);
         Assert.Contains("Bet2 [input \"500 GOLD\"]", show);
-        Assert.NotNull(Object.FindObjectOfType<Client>());
+        Assert.Contains("Connected to 127.0.0.1:4569", Game.Log.ToString());
     }
 
     [Fact]

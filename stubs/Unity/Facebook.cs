@@ -38,7 +38,7 @@ namespace Facebook.Unity
         {
             var result = new GraphResult();
             if (!IsLoggedIn) result.Error = "not signed in";
-            else if (query.Contains("/picture")) result.Texture = new Texture2D(150, 150);
+            else if (query.Contains("/picture")) result.Texture = new Texture2D();
             else if (query == "/me/friends")
             {
                 var data = friends.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(f => f.Split(':', 2))

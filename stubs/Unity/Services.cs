@@ -74,8 +74,7 @@ namespace UnityEngine
     {
         static readonly JsonSerializerOptions options = new JsonSerializerOptions
         {
-            IncludeFields = true,
-            NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowReadingFromString
+            IncludeFields = true
         };
         public static T FromJson<T>(string json)
         {
@@ -117,14 +116,13 @@ namespace UnityEngine
     // Legacy networking: records what it was asked and logs it; nothing is served.
     public static class Network
     {
-        internal static readonly List<string> calls = new List<string>();
-        static void Record(string call) { calls.Add(call); Debug.Log("Network: " + call); }
+        static void Record(string call) { Debug.Log("Network: " + call); }
         public static void InitializeServer(int connections, int listenPort, bool useNat) { Record("InitializeServer " + connections + " " + listenPort); }
         public static void Connect(HostData host) { Record("Connect " + host.gameName); }
     }
 
     public static class MasterServer
     {
-        public static void RegisterHost(string gameTypeName, string gameName, string comment) { Network.calls.Add("RegisterHost " + gameTypeName + " " + gameName); Debug.Log("MasterServer: RegisterHost " + gameName); }
+        public static void RegisterHost(string gameTypeName, string gameName, string comment) { Debug.Log("MasterServer: RegisterHost " + gameName); }
     }
 }

@@ -8,6 +8,5 @@ namespace SimpleJSON
         readonly JsonNode node;
         JSONNode(JsonNode node) { this.node = node; }
         public static JSONNode Parse(string json) { return new JSONNode(JsonNode.Parse(json)); }
-        public override string ToString() { return node?.ToJsonString() ?? "null"; }
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine.Events
     {
         internal List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
         public void Invoke()
         {
             foreach (var call in calls.ToArray()) call();
@@ -65,16 +64,11 @@ namespace UnityEngine.UI
 
 namespace UnityEngine
 {
-    public class Texture2D : Object
-    {
-        public int width, height;
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-    }
+    public class Texture2D : Object { }
 
     public class Sprite : Object
     {
-        public Texture2D texture;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, name = "sprite" }; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { name = "sprite" }; }
     }
 
     public class AudioClip : Object { }
@@ -90,7 +84,6 @@ namespace UnityEngine
     {
         internal Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public void SetBool(string name, bool value) { bools[name] = value; }
-        public bool GetBool(string name) { return bools.TryGetValue(name, out var v) && v; }
     }
 
     public static class Resources
