@@ -34,6 +34,7 @@ public class Client : MonoBehaviour
         catch (Exception e)
         {
             Debug.Log("Connection to " + host + ":" + port + " failed: " + e.Message);
+            throw;
         }
     }
 

@@ -266,6 +266,7 @@ public class GameSetup : MonoBehaviour {
 			c.connectToServer(hostAddress, int.Parse(port));
 		} catch (System.Exception e) {
 			Debug.Log(e.Message);
+			SceneManager.LoadScene(1);
 		}
 
 	}
@@ -325,12 +326,12 @@ public class GameSetup : MonoBehaviour {
 		try {
 			insentiate = Instantiate(clientPrefab);
 			Client c = insentiate.GetComponent<Client>();
+			client = c;
 			c.clientName = name.text;
 			c.id = c.players.Count;
 			c.game = Players;
 			c.bet = betAmount;
 			c.connectToServer(hostAddress, 4569);
-			client = FindObjectOfType<Client>();
 		} catch (System.Exception e) {
 			Debug.Log(e.Message);
 		}
@@ -468,19 +469,17 @@ public class GameSetup : MonoBehaviour {
 
 		string jsonString = www.text;
 		Debug.Log(www.text);
-		User json = JsonUtility.FromJson<User>(jsonString);
 
 		if (Application.internetReachability == NetworkReachability.NotReachable) {
 			Debug.Log("Network Failed");
 		}
 
-		Debug.Log("flags/" + json.country_code);
-		flag.GetComponent<Image>().sprite = Resources.Load<Sprite>("flags/" + json.country_code);
-		flag.gameObject.SetActive(true);
-		coins.text = json.coins.ToString();
-		PlayerPrefs.SetInt("Coins", json.coins);
 		if (www.error == null) {
-
+			User json = JsonUtility.FromJson<User>(jsonString);
+			Debug.Log("flags/" + json.country_code);
+			flag.GetComponent<Image>().sprite = Resources.Load<Sprite>("flags/" + json.country_code);
+			flag.gameObject.SetActive(true);
+			PlayerPrefs.SetInt("Coins", json.coins);
 			coins.text = json.coins.ToString();
 			Debug.Log("Login Successful");
 

@@ -109,9 +109,9 @@ public class Goti : MonoBehaviour
                         }
                     }
                     if(inc)
-                        _stackSelectionImage.gameObject.transform.localPosition = new Vector3(_stackSelectionImage.gameObject.transform.localPosition.x + 15, _stackSelectionImage.gameObject.transform.localPosition.y, _stackSelectionImage.gameObject.transform.localPosition.z);
+                        _stackSelectionImage.gameObject.transform.localPosition = new Vector3(15, _stackSelectionImage.gameObject.transform.localPosition.y, _stackSelectionImage.gameObject.transform.localPosition.z);
                     else if(dec)
-                        _stackSelectionImage.gameObject.transform.localPosition = new Vector3(_stackSelectionImage.gameObject.transform.localPosition.x - 15, _stackSelectionImage.gameObject.transform.localPosition.y, _stackSelectionImage.gameObject.transform.localPosition.z);
+                        _stackSelectionImage.gameObject.transform.localPosition = new Vector3(-15, _stackSelectionImage.gameObject.transform.localPosition.y, _stackSelectionImage.gameObject.transform.localPosition.z);
                     else
                         _stackSelectionImage.gameObject.transform.localPosition = new Vector3(0, _stackSelectionImage.gameObject.transform.localPosition.y, _stackSelectionImage.gameObject.transform.localPosition.z);
                     lastSelected = this;

@@ -35,7 +35,11 @@ public class Highlighter : MonoBehaviour {
     public void TurnOn()
     {
         image.enabled = true;
-        StartCoroutine(ScaleEffect(TimeScale));
+        if(ScaleCoroutine!=null)
+        {
+            StopCoroutine(ScaleCoroutine);
+        }
+        ScaleCoroutine = StartCoroutine(ScaleEffect(TimeScale));
     }
 
     IEnumerator ScaleEffect(float timeScale)

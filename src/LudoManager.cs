@@ -50,6 +50,7 @@ public class LudoManager : MonoBehaviour
         PlayerLeft = PlayerCount;
         WinningScreen.SetActive(false);
         _repeatTurn = false;
+        client = FindObjectOfType<Client>();
         InitializeBoard();
     }
 
@@ -542,7 +543,7 @@ public class LudoManager : MonoBehaviour
 
     public void SetName(int n, string name)
     {
-        _PlayerModels[--n].Name = GameSetup.Names[--n];
+        _PlayerModels[n - 1].Name = name;
     }
 
     public string GetName(Color color)
@@ -589,7 +590,7 @@ public class LudoManager : MonoBehaviour
 
     public bool HasKilledAnyOne(PlayerController playerController)
     {
-        return GetAlignedPlayerModel(playerController).Score >= 0;
+        return GetAlignedPlayerModel(playerController).Score > 0;
     }
 
     public bool IsPlayable(Goti goti)

@@ -116,12 +116,12 @@ public class MultiplayerGoti : MonoBehaviour
                 }
                 if(right==true)
                 {
-                    _stackSelectionImage.gameObject.transform.localPosition=new Vector3(_stackSelectionImage.gameObject.transform.localPosition.x+15f,
+                    _stackSelectionImage.gameObject.transform.localPosition=new Vector3(15f,
                         _stackSelectionImage.gameObject.transform.localPosition.y,_stackSelectionImage.gameObject.transform.localPosition.z);
                 }
                 else if (left == true)
                 {
-                    _stackSelectionImage.gameObject.transform.localPosition = new Vector3(_stackSelectionImage.gameObject.transform.localPosition.x - 15f,
+                    _stackSelectionImage.gameObject.transform.localPosition = new Vector3(-15f,
                         _stackSelectionImage.gameObject.transform.localPosition.y, _stackSelectionImage.gameObject.transform.localPosition.z);
                 }
                 else

@@ -387,7 +387,7 @@ public class MultiplayerLudoManager : MonoBehaviour
 
     public bool HasKilledAnyOne(MultiplayerController controller)
     {
-        return GetAlignedPlayerModel(controller).score >= 0;
+        return GetAlignedPlayerModel(controller).score > 0;
     }
 
     public bool IsPlayable(MultiplayerGoti goti)

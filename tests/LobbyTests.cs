@@ -94,7 +94,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void JoiningWithAnEmptyOrWrongTableIdIsLoggedAndTheGameGoesOn()
+    public void JoiningWithAnEmptyOrWrongTableIdIsLoggedAndLeadsBackToTheMenu()
     {
         var closed = new TcpListener(IPAddress.Loopback, 0);
         closed.Start();
@@ -106,7 +106,7 @@ public class LobbyTests
             Game.Do("type TableId " + id);
             Game.Do("click JoinTable");
             Game.Frames(1.2f);
-            Assert.Equal("Multiplayer", Game.Scene);
+            Assert.Equal("MainMenu", Game.Scene);
         }
         Assert.Contains("Connection to 127.0.0.1:" + port + " failed", Game.Log.ToString());
     }

@@ -57,7 +57,20 @@ public class LocalGameTests
         At("YellowGoti2", -1, -6);
     }
 
-    // Takes the player's four gotis home: each out on 6, 1 and in by eleven 5s while the others roll 1s.
+    // The player's goti 1 out on 6, 1 and on by 5s to the given square while the others roll 1s.
+    static void Walk(string color, int square, params string[] others)
+    {
+        Roll(color, 6, 1);
+        Click(color + "Goti1", 2);
+        for (int at = 1; at < square; at += 5)
+        {
+            foreach (string other in others) Roll(other, 1);
+            Roll(color, Math.Min(5, square - at));
+        }
+    }
+
+    // Takes the player's four gotis home: each out on 6, 1 and in by eleven 5s while the others roll 1s. The
+    // first captures the goti that waits on its square 1 (a goti enters its home path only after a capture).
     static void Finish(string color, params string[] others)
     {
         for (int k = 1; k <= 4; k++)
@@ -65,7 +78,8 @@ public class LocalGameTests
             Roll(color, 6, 1);
             if (k < 4) Click(color + "Goti" + k, 2);
             else Game.Frames(2);
-            for (int m = 0; m < 11; m++)
+            if (k == 1) Roll(color, 5);
+            for (int m = k == 1 ? 1 : 0; m < 11; m++)
             {
                 foreach (string other in others) Roll(other, 1);
                 Roll(color, 5);
@@ -134,9 +148,21 @@ public class LocalGameTests
 
         Roll("Yellow", 6, 4);
         Click("YellowGoti1");
+        Click("YellowGoti1"); // tapped again on its side square, the stack selection stays beside it
+        Assert.Equal(15, LudoManager._PlayerModels[0].PlayerController.Gotis[0]._stackSelectionImage.transform.localPosition.x);
         Click("Stack2");
         At("YellowGoti1", -4, 1);
         Assert.Equal("Stack1 [button] <dice6>", Line("Stack1"));
+
+        // A goti's highlight, turned on twice, stops when turned off.
+        var highlighter = LudoManager._PlayerModels[0].PlayerController.Gotis[3].GetComponent<Highlighter>();
+        highlighter.TurnOn();
+        highlighter.TurnOn();
+        Game.Frames(0.2f);
+        highlighter.TurnOff();
+        var scale = highlighter.GotiImage.rectTransform.localScale;
+        Game.Frames(0.3f);
+        Assert.Equal(scale, highlighter.GotiImage.rectTransform.localScale);
     }
 
     [Fact]
@@ -171,7 +197,7 @@ public class LocalGameTests
     public void GotisGoHomeThroughTheirPathAndTheWinningScreenListsTheFinishers()
     {
         Play(2, true, "Ann", "Bob");
-        Roll("Yellow", 1);
+        Walk("Yellow", 27, "Red"); // Red's square 1
         Finish("Red", "Yellow");
         for (int k = 1; k <= 4; k++) At("RedGoti" + k, 0, 1);
         Assert.Equal("Winner1Name \"Bob\"", Line("Winner1Name"));
@@ -185,6 +211,10 @@ public class LocalGameTests
     public void APlayerWithFourDoneIsSkippedAndFinishersAreListedInOrder()
     {
         Play(4, true, "Ann", "Bob", "Cy", "Di");
+        Roll("Yellow", 1);
+        Walk("Green", 14, "Red", "Blue", "Yellow"); // Yellow's square 1
+        Roll("Red", 1);
+        Roll("Blue", 1);
         Finish("Yellow", "Green", "Red", "Blue");
         Roll("Yellow", 1);
         Roll("Green", 1);
@@ -195,6 +225,14 @@ public class LocalGameTests
             for (int k = 0; k < 4; k++) LudoManager.Instance.Players[p].GetComponent<PlayerController>().GotiDone();
         string[] names = { "Ann", "Di", "Bob", "Cy" };
         for (int i = 0; i < 4; i++) Assert.Equal("Winner" + (i + 1) + "Name \"" + names[i] + "\"", Line("Winner" + (i + 1) + "Name"));
+    }
+
+    [Fact]
+    public void AGotiOfAPlayerWhoCapturedNobodyPassesItsHomePathAndGoesRoundAgain()
+    {
+        Play(2, true);
+        Walk("Yellow", 51, "Red");
+        At("YellowGoti1", -1, -7);
     }
 
     [Fact]

@@ -16,13 +16,14 @@ public class MenuTests
     }
 
     [Fact]
-    public void AnEmptyDeviceIdIsRefusedAndTheGameStaysOnLogin()
+    public void AnEmptyDeviceIdIsRefusedAndTheGameStaysOnLoginWithTheSavedCoins()
     {
-        Game.Start("", "");
+        Game.Start("Coins=7000", "");
         Game.Do("click GuestButton");
         Game.Until(() => false, 1.5f);
         Assert.Equal("Login", Game.Scene);
         Assert.Equal(0, PlayerPrefs.GetInt("id"));
+        Assert.Equal(7000, PlayerPrefs.GetInt("Coins")); // the detail of user 0 is refused too
     }
 
     [Fact]

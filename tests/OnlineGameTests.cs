@@ -156,6 +156,15 @@ public class OnlineGameTests
         Shows("StackChoice", false);
         Shows("Stack1 [button] <dice6>");
         Shows("Stack2", false);
+        Game.Frames(1); // the move ends
+        Click("YellowGoti1");
+        Assert.True(At(Goti(0, 0), Square(C.Yellow, 12)));
+        Turns(2);
+        bob.Send("CTURN|0");
+        Roll(6, 3);
+        Click("YellowGoti1");
+        Click("YellowGoti1"); // tapped again on its side square, the stack selection stays beside it
+        Assert.Equal(15, Goti(0, 0)._stackSelectionImage.transform.localPosition.x);
     }
 
     [Fact]
@@ -177,14 +186,14 @@ public class OnlineGameTests
         Assert.False(Game.Until(() => bob.Count("STURN|1") > 1, 2));
     }
 
+    // A goti enters its home path only after its seat has captured: Job4's captures come first.
     [Fact]
     public void Job5_AGotiHomeGivesAnotherRollAndTheLastOneLeftEndsTheGameOnTheWinningScreen()
     {
-        Host();
-        Roll(6, 5);
-        Click("YellowGoti1");
-        Turns(1);
-        for (int t = 2; t <= 10; t++)
+        Job4_LandingOnTheOthersGotiOffTheSafeSquaresSendsItHomeAndGivesAnotherRoll();
+        Roll(3);
+        Turns(2);
+        for (int t = 3; t <= 11; t++)
         {
             bob.Send("CTURN|0");
             Roll(5);
@@ -192,11 +201,11 @@ public class OnlineGameTests
         }
         bob.Send("CTURN|0");
         Roll(6, 1);
-        Click("YellowGoti1");
+        Click("YellowGoti2");
         Click("StackChoice1");
-        Assert.True(At(Goti(0, 0), Square(C.Yellow, 56)));
+        Assert.True(At(Goti(0, 1), Square(C.Yellow, 56)));
         Shows("YellowDice [button]");
-        Assert.False(Game.Until(() => bob.Count("STURN|1") > 10, 2));
+        Assert.False(Game.Until(() => bob.Count("STURN|1") > 11, 2));
         Finish(bob, 1, "Red");
         Shows("Winner1Name \"Bob\"");
         Shows("Winner2Name \"Ann\"");
@@ -235,6 +244,16 @@ public class OnlineGameTests
     }
 
     [Fact]
+    public void Rule_AGotiOfASeatThatCapturedNobodyPassesItsHomePathAndGoesRound()
+    {
+        Host();
+        foreach (int d in new[] { 6, 6, 6, 6, 6, 6, 6, 6, 6, 2 }) bob.Send("CGOTI|" + d + "|1|Red|0");
+        Assert.True(At(Goti(1, 0), Square(C.Red, 50)));
+        bob.Send("CGOTI|6|1|Red|0");
+        Assert.True(At(Goti(1, 0), Square(C.Red, 4)));
+    }
+
+    [Fact]
     public void Rule_TheWinningScreenListsFourPlayersInFinishingOrder()
     {
         Login("Ann");
@@ -253,7 +272,16 @@ public class OnlineGameTests
             s.Send("CWHO|P" + n + "|9|");
         }
         Shows("BlueName \"Ann\"");
+        // Each finisher captures first: Red takes Green's goti on Green's square 6, where Green's first move then
+        // takes Red's; Red's goti then waits on Yellow's square 42.
+        Vector3 greenHome = Goti(1, 0).transform.position;
+        foreach (string move in new[] { "6|1|Green", "6|1|Green", "6|2|Red", "6|2|Red", "6|2|Red", "6|2|Red", "1|2|Red" })
+            seats[0].Send("CGOTI|" + move + "|0");
+        Assert.True(At(Goti(2, 0), Square(C.Red, 19)));
+        Assert.True(At(Goti(1, 0), greenHome));
         Finish(seats[1], 1, "Green");
+        foreach (int d in new[] { 6, 6, 6, 4 }) seats[0].Send("CGOTI|" + d + "|2|Red|0");
+        Assert.True(At(Goti(2, 0), Square(C.Red, 16)));
         Finish(seats[0], 0, "Yellow");
         Finish(seats[2], 2, "Red");
         string[] order = { "P1", "P0", "P2", "Ann" };
