@@ -34,11 +34,8 @@ public class Highlighter : MonoBehaviour {
 
     public void TurnOn()
     {
+        TurnOff();
         image.enabled = true;
-        if(ScaleCoroutine!=null)
-        {
-            StopCoroutine(ScaleCoroutine);
-        }
         ScaleCoroutine = StartCoroutine(ScaleEffect(TimeScale));
     }
 
