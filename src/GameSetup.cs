@@ -14,7 +14,7 @@ public class GameSetup : MonoBehaviour {
 	public Text coins;
 	public Text gems;
 	public static GameSetup instance;
-	GameObject insentiate;
+	GameObject clientObject;
 	public Text[] NameTexts = new Text[4];
 	public Toggle[] PlayerCountToggles = new Toggle[3];
 	public string hostAddress = "203.0.113.10";
@@ -41,7 +41,7 @@ public class GameSetup : MonoBehaviour {
 	public string serverURL = "http://game-backend.example/ludo_supreme";
 	private string localURL= "192.168.1.117:8080";
 	private string loginURL = "/user/login";
-	private string loginDeatilURL = "/user/detail";
+	private string loginDetailURL = "/user/detail";
 	public Image loadingimage;
 	public Image flag;
 
@@ -131,7 +131,7 @@ public class GameSetup : MonoBehaviour {
 		FB.API(query, HttpMethod.GET, result =>
 		{
 			Debug.Log(result.RawResult);
-			var obj = JSONNode.Parse(result.RawResult);
+			JSONNode.Parse(result.RawResult);
 			Root dataJson = JsonUtility.FromJson<Root>(result.RawResult);
 			friendList = dataJson.data;
 			Debug.Log("Facebook Friends " + friendList.Count);
@@ -179,13 +179,11 @@ public class GameSetup : MonoBehaviour {
 		Players = game;
 		if (Players == 2) {
 			string[] s = bet2.text.Split(' ');
-			int value = int.Parse(s[0]);
-			betAmount = value;
+			betAmount = int.Parse(s[0]);
 		}
 		else {
 			string[] s = bet4.text.Split(' ');
-			int value = int.Parse(s[0]);
-			betAmount = value;
+			betAmount = int.Parse(s[0]);
 		}
 		PlayerPrefs.SetInt("bet", betAmount);
 		loading.gameObject.SetActive(true);
@@ -196,8 +194,7 @@ public class GameSetup : MonoBehaviour {
 	{
 		loadingimage.gameObject.SetActive(true);
 		string[] s = bet4.text.Split(' ');
-		int value = int.Parse(s[0]);
-		betAmountprivate = value;
+		betAmountprivate = int.Parse(s[0]);
 		Players = 1;
 		isHostofTable = true;
 		PlayerPrefs.SetInt("bet", betAmountprivate);
@@ -209,8 +206,7 @@ public class GameSetup : MonoBehaviour {
 	{
 		loadingimage.gameObject.SetActive(true);
 		string[] s = bet4.text.Split(' ');
-		int value = int.Parse(s[0]);
-		betAmountprivate = value;
+		betAmountprivate = int.Parse(s[0]);
 		Players = 1;
 		connectToSpawnServer(tableIdToJoin.text);
 		isHostofTable = false;
@@ -255,12 +251,12 @@ public class GameSetup : MonoBehaviour {
 		notificationPanel.GetComponent<Animator>().SetBool("notification", false);
 	}
 
-	IEnumerator wait(string port)
+	IEnumerator connectToTable(string port)
 	{
 		yield return new WaitForSeconds(1f);
 		try {
-			GameObject insentiate = Instantiate(clientPrefab);
-			Client c = insentiate.GetComponent<Client>();
+			GameObject tableClientObject = Instantiate(clientPrefab);
+			Client c = tableClientObject.GetComponent<Client>();
 			c.clientName = name.text;
 			c.id = FindObjectOfType<Client>().players.Count;
 			c.connectToServer(hostAddress, int.Parse(port));
@@ -307,9 +303,9 @@ public class GameSetup : MonoBehaviour {
 		connectToServer();
 	}
 
-	public void disconnectCLient()
+	public void disconnectClient()
 	{
-		Destroy(insentiate);
+		Destroy(clientObject);
 		Destroy(FindObjectOfType<Client>().gameObject);
 	}
 
@@ -320,12 +316,12 @@ public class GameSetup : MonoBehaviour {
 	#region Connection to servers
 	public void connectToServer()//for create private table request
 	{
-		if (insentiate) {
-			disconnectCLient();
+		if (clientObject) {
+			disconnectClient();
 		}
 		try {
-			insentiate = Instantiate(clientPrefab);
-			Client c = insentiate.GetComponent<Client>();
+			clientObject = Instantiate(clientPrefab);
+			Client c = clientObject.GetComponent<Client>();
 			client = c;
 			c.clientName = name.text;
 			c.id = c.players.Count;
@@ -345,8 +341,8 @@ public class GameSetup : MonoBehaviour {
 		}
 		client.CloseSocket();
 
-		Destroy(insentiate);
-		StartCoroutine(wait(port));//for join private table request
+		Destroy(clientObject);
+		StartCoroutine(connectToTable(port));//for join private table request
 	}
 	#endregion
 
@@ -462,7 +458,7 @@ public class GameSetup : MonoBehaviour {
 		var data = "{" + "\"id\":\"" + PlayerPrefs.GetInt("id") + "\"}";
 		Debug.Log(data);
 		var pData = System.Text.Encoding.ASCII.GetBytes(data.ToCharArray());
-		WWW www = new WWW(serverURL + loginDeatilURL, pData, headers);
+		WWW www = new WWW(serverURL + loginDetailURL, pData, headers);
 
 		yield return www;
 
