@@ -54,7 +54,7 @@ public class LudoManager : MonoBehaviour
         InitializeBoard();
     }
 
-    private int sixCOunt = 0;
+    private int sixCount = 0;
 
     public float GetDiceWaitTime()
     {
@@ -154,15 +154,15 @@ public class LudoManager : MonoBehaviour
         UpdateStack();
         if (_diceManager.GetLastValue() == 6)
         {
-            sixCOunt++;
+            sixCount++;
         }
         else
         {
-            sixCOunt = 0;
+            sixCount = 0;
         }
-        if (sixCOunt == 3)
+        if (sixCount == 3)
         {
-            sixCOunt = 0;
+            sixCount = 0;
             Debug.Log("Should be Waiting");
             yield return new WaitForSeconds(0.3f);
             NextTurn();
@@ -171,7 +171,7 @@ public class LudoManager : MonoBehaviour
         {
             if (_diceManager.GetLastValue() != 6)
             {
-                sixCOunt = 0;
+                sixCount = 0;
                 bool canMove = false;
                 if (values.Any(value =>
                 _PlayerModels[_currentPlayerIndex].PlayerController.CanMoveAhead(value)))
@@ -189,7 +189,7 @@ public class LudoManager : MonoBehaviour
 
                 if (!canMove)
                 {
-                    sixCOunt = 0;
+                    sixCount = 0;
                     Debug.Log("Should be Waiting");
                     yield return new WaitForSeconds(0.3f);
                     NextTurn();
@@ -260,10 +260,10 @@ public class LudoManager : MonoBehaviour
     private void UpdateStack()
     {
         int[] _values = _diceManager.GetValues();
-        string sa = string.Empty;
+        string stackText = string.Empty;
         foreach (int v in _values)
-            sa += v;
-        Debug.Log(sa);
+            stackText += v;
+        Debug.Log(stackText);
         for (int i = 0; i < StackButtons.Length; i++)
         {
             if (_values[i] > 0)
@@ -289,13 +289,12 @@ public class LudoManager : MonoBehaviour
 
     public int GetAvailableDice(Goti goti)
     {
-        int[] _values = values;
         int availableValueCount = 0, index = 0;
-        for (int i = 0; i < _values.Length; i++)
+        for (int i = 0; i < values.Length; i++)
         {
-            if (_values[i] == 0)
+            if (values[i] == 0)
                 break;
-            if (!goti.CanGoAhead(_values[i]))
+            if (!goti.CanGoAhead(values[i]))
                 continue;
             index = i;
             availableValueCount++;
@@ -347,8 +346,7 @@ public class LudoManager : MonoBehaviour
     public void PlayActivePlayerModel(Text textValue)
     {
         Debug.Log("Active Goti " + textValue.text);
-        int _activeGoti = int.Parse(textValue.text);
-        PlayActiveGotiModel(_activeGoti);
+        PlayActiveGotiModel(int.Parse(textValue.text));
     }
 
     public void PlayActiveGotiModel(int value)
@@ -487,16 +485,16 @@ public class LudoManager : MonoBehaviour
         return null;
     }
 
-    public void GotiDone(PlayerController playerx)
+    public void GotiDone(PlayerController playerController)
     {
         RepeatTurn();
-        PlayerModel _player = GetAlignedPlayerModel(playerx);
-        _player.WinCount++;
-        if (_player.WinCount == 4)
+        PlayerModel player = GetAlignedPlayerModel(playerController);
+        player.WinCount++;
+        if (player.WinCount == 4)
         {
             PlayerLeft--;
             Debug.Log(PlayerLeft);
-            _player.WinSequence = (PlayerCount - PlayerLeft);
+            player.WinSequence = (PlayerCount - PlayerLeft);
             if (PlayerLeft == 1)
                 GameOver();
         }
