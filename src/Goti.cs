@@ -280,7 +280,7 @@ public class Goti : MonoBehaviour
                         {
                             Debug.Log("Winning track");
                             _isOnWinningTrack = true;
-                            var target = LudoGame.getWinningLocaton(_color);
+                            var target = LudoGame.getWinningLocation(_color);
                             PlaySound();
                             float stepOffset = .001f;
                             while (Vector3.Distance(transform.position, target.transform.position) > stepOffset)

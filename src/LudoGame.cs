@@ -145,7 +145,7 @@ public class LudoGame : MonoBehaviour {
         }
     }
 
-    public static GameObject getWinningLocaton(LudoManager.Color color)
+    public static GameObject getWinningLocation(LudoManager.Color color)
     {
         switch (color)
         {

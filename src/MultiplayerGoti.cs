@@ -334,7 +334,7 @@ public class MultiplayerGoti : MonoBehaviour
                         Debug.Log("Winning track");
                         this._isOnWinningTrack = true;
 
-                        GameObject target = MultiplayerLudoGame.getWinningLocaton(this._color);
+                        GameObject target = MultiplayerLudoGame.getWinningLocation(this._color);
                         if (PlayerPrefs.GetInt("Sound") == 1)
                         {
                             PlaySound();
@@ -508,7 +508,7 @@ public class MultiplayerGoti : MonoBehaviour
                         Debug.Log("Winning track");
                         this._isOnWinningTrack = true;
 
-                        GameObject target = MultiplayerLudoGame.getWinningLocaton(this._color);
+                        GameObject target = MultiplayerLudoGame.getWinningLocation(this._color);
                         if (PlayerPrefs.GetInt("Sound") == 1)
                         {
                             PlaySound();

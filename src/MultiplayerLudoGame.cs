@@ -81,15 +81,15 @@ public class MultiplayerLudoGame : MonoBehaviour
 
     public static GameObject getNextLocation(GameObject location)
     {
-        int l = _locations.IndexOf(location);
-        l = (l + 1) % _locations.Count;
-        return _locations[l];
+        int index = _locations.IndexOf(location);
+        index = (index + 1) % _locations.Count;
+        return _locations[index];
     }
     public static GameObject getNextWinningLocation(GameObject location)
     {
-        int l = _winningPathLocations.IndexOf(location);
-        l = (l + 1) % _winningPathLocations.Count;
-        return _winningPathLocations[l];
+        int index = _winningPathLocations.IndexOf(location);
+        index = (index + 1) % _winningPathLocations.Count;
+        return _winningPathLocations[index];
     }
     #region Initialize Board
     private void InitializeBoard()
@@ -107,7 +107,7 @@ public class MultiplayerLudoGame : MonoBehaviour
         var specialLocationWin = new SpecialLocation[]{
         SpecialLocation.YellowWinPath, SpecialLocation.BlueWinPath, SpecialLocation.RedWinPath, SpecialLocation.GreenWinPath};
 
-        MultiplayerLudoManager.Color[] colors1 = new MultiplayerLudoManager.Color[]{
+        MultiplayerLudoManager.Color[] colorStarts = new MultiplayerLudoManager.Color[]{
         MultiplayerLudoManager.Color.Yellow, MultiplayerLudoManager.Color.Blue, MultiplayerLudoManager.Color.Red, MultiplayerLudoManager.Color.Green,};
 
         for (int i = 0; i < 4; i++)
@@ -141,7 +141,7 @@ public class MultiplayerLudoGame : MonoBehaviour
             _specialLocations.Add(specialLocation[i], currentObject);
 
             _secureLocationIndexes.Add(_locations.Count);
-            _startOffsets.Add(colors1[i], _locations.Count);
+            _startOffsets.Add(colorStarts[i], _locations.Count);
             for (int j = 0; j < 4; j++)
             {
                 CreatePlaceholder(currentObject, directions[(i + 2) % 4], out currentObject);
@@ -182,7 +182,7 @@ public class MultiplayerLudoGame : MonoBehaviour
         return null;
     }
 
-    public static GameObject getWinningLocaton(MultiplayerLudoManager.Color color)
+    public static GameObject getWinningLocation(MultiplayerLudoManager.Color color)
     {
         switch (color)
         {
@@ -242,9 +242,7 @@ public class MultiplayerLudoGame : MonoBehaviour
 
     private GameObject CreatePlaceholder(GameObject cloneOf, string text)
     {
-        var Clone = Instantiate(cloneOf, MapContainer.transform);
-
-        return Clone;
+        return Instantiate(cloneOf, MapContainer.transform);
     }
 
 

@@ -106,7 +106,7 @@ public class LocalGameTests
             Assert.True(places.Add(square.transform.position.ToString()));
         Assert.Same(start, square);
         foreach (LudoManager.Color color in Enum.GetValues(typeof(LudoManager.Color)))
-            Assert.True(places.Add(LudoGame.getWinningLocaton(color).transform.position.ToString()));
+            Assert.True(places.Add(LudoGame.getWinningLocation(color).transform.position.ToString()));
         foreach (string line in show.Split('\n').Where(l => l.Contains(" at (")))
             Assert.True(places.Add(line.Substring(line.IndexOf(" at (") + 4)));
     }

@@ -40,7 +40,7 @@ public class OnlineGameTests
     // The square a goti of this colour reaches after `steps` from its start (past 50: the home path).
     static Vector3 Square(C c, int steps)
     {
-        var s = steps <= 50 ? MultiplayerLudoGame.getStartLocation(c) : MultiplayerLudoGame.getWinningLocaton(c);
+        var s = steps <= 50 ? MultiplayerLudoGame.getStartLocation(c) : MultiplayerLudoGame.getWinningLocation(c);
         for (int i = steps <= 50 ? 0 : 51; i < steps; i++)
             s = steps <= 50 ? MultiplayerLudoGame.getNextLocation(s) : MultiplayerLudoGame.getNextWinningLocation(s);
         return s.transform.position;
