@@ -78,26 +78,26 @@ public class Goti : MonoBehaviour
         }
         switch (dice)
         {
-            case -1:
+            case LudoManager.CanNotMove:
                 break;
-            case 0:
+            case LudoManager.MultipleValuesAvailable:
                 _highlighter.TurnOff();
                 _stackSelectionPanel.gameObject.transform.position = gameObject.transform.position;
                 _stackSelectionPanel.gameObject.transform.position = new Vector3(_stackSelectionPanel.gameObject.transform.position.x, _stackSelectionPanel.gameObject.transform.position.y + 0.2f, _stackSelectionPanel.gameObject.transform.position.z);
 
-                var temp = new int[9];
-                LudoManager.values.CopyTo(temp, 0);
+                var stackValues = new int[9];
+                LudoManager.values.CopyTo(stackValues, 0);
                 Debug.Log("VALUES " + LudoManager.values[0]);
-                var stacks = temp.GroupBy(v => v);
+                var stacks = stackValues.GroupBy(v => v);
                 var count = 0;
                 foreach (var grp in stacks)
                 {
-                    temp[count] = grp.Key;
-                    Debug.Log("Stack [" + count + "]" + temp[count]);
+                    stackValues[count] = grp.Key;
+                    Debug.Log("Stack [" + count + "]" + stackValues[count]);
                     count++;
                 }
 
-                if (temp[1] != 0)
+                if (stackValues[1] != 0)
                 {
                     bool dec = false, inc = false;
                     foreach(var sides in LudoGame.sidesforStacks) {
@@ -117,8 +117,8 @@ public class Goti : MonoBehaviour
                     lastSelected = this;
                     _stackSelectionPanel.gameObject.SetActive(true);
                     _stackSelectionImage.gameObject.SetActive(true);
-                    _stackSelectionNumbers[0].text = temp[0].ToString();
-                    _stackSelectionNumbers[1].text = temp[1].ToString();
+                    _stackSelectionNumbers[0].text = stackValues[0].ToString();
+                    _stackSelectionNumbers[1].text = stackValues[1].ToString();
 
                     PlayerController.AskUserSelectionFromStack(this); 
                 }

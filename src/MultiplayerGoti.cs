@@ -74,33 +74,33 @@ public class MultiplayerGoti : MonoBehaviour
     void OnClick()
     {
         index = System.Array.IndexOf(MultiplayerController.MultiplayerGoti, this);
-        int x = MultiplayerController.GetSinglePlayableDice(this);
-        Debug.Log("On Click MultiplayerGoti :" + x);
+        int dice = MultiplayerController.GetSinglePlayableDice(this);
+        Debug.Log("On Click MultiplayerGoti :" + dice);
         _image.color = Color.cyan;
         if (lastSelected != null)
         {
             lastSelected._stackSelectionPanel.gameObject.SetActive(false);
             lastSelected._highlighter.TurnOff();
         }
-        if (x == -1)
+        if (dice == MultiplayerLudoManager.CanNotMove)
         {
             return;
         }
-        else if (x == 0)
+        else if (dice == MultiplayerLudoManager.MultipleValuesAvailable)
         {
             _stackSelectionPanel.gameObject.transform.position = this.transform.position;
             _stackSelectionPanel.gameObject.transform.position = new Vector3(_stackSelectionPanel.gameObject.transform.position.x, _stackSelectionPanel.gameObject.transform.position.y + 0.2f, _stackSelectionPanel.gameObject.transform.position.z);
             _highlighter.TurnOff();
-            int[] arr = new int[9];
-            MultiplayerLudoManager.getStackValues().CopyTo(arr, 0);
-            var n = arr.GroupBy(v => v);
-            int k = 0;
-            foreach (IGrouping<int, int> gr in n)
+            int[] stackValues = new int[9];
+            MultiplayerLudoManager.getStackValues().CopyTo(stackValues, 0);
+            var stacks = stackValues.GroupBy(v => v);
+            int count = 0;
+            foreach (IGrouping<int, int> group in stacks)
             {
-                arr[k] = gr.Key;
-                k++;
+                stackValues[count] = group.Key;
+                count++;
             }
-            if (arr[1] != 0)
+            if (stackValues[1] != 0)
             {
                 bool left = false, right = false;
                 foreach (KeyValuePair<GameObject, int> item in MultiplayerLudoGame.sidesforStacks)
@@ -132,20 +132,20 @@ public class MultiplayerGoti : MonoBehaviour
                 lastSelected = this;
                 _stackSelectionPanel.gameObject.SetActive(true);
                 _stackSelectionImage.gameObject.SetActive(true);
-                _stackSelectionNumbers[0].text = arr[0].ToString();
-                _stackSelectionNumbers[1].text = arr[1].ToString();
+                _stackSelectionNumbers[0].text = stackValues[0].ToString();
+                _stackSelectionNumbers[1].text = stackValues[1].ToString();
                 MultiplayerController.setActivatedGotiForMultiSelection(this);
                 return;
             }
             else
             {
                 MultiplayerController.setActivatedGotiForMultiSelection(this);
-                MultiplayerLudoManager.PlayActiveGotiModel(arr[0]);
+                MultiplayerLudoManager.PlayActiveGotiModel(stackValues[0]);
             }
         }
         else
         {
-            BeginMoving(x);
+            BeginMoving(dice);
         }
     }
     public void BeginMoving(int dice)
