@@ -44,22 +44,18 @@ public class Highlighter : MonoBehaviour {
         while(image.enabled)
         {
             float i = 0.0f;
-            var o = new Vector3(1.2f,1.2f,1.2f);
-            image.rectTransform.localScale = o;
-            var a = new Vector3(2f, 2f, 2f);
-            image.rectTransform.localScale = a;
-            var b = new Vector3(1.2f, 1.2f, 1.2f);
-            image.rectTransform.localScale = b;
-            var c = new Vector3(0.6f, 0.6f, 0.6f);
-            image.rectTransform.localScale = c;
+            var imageFrom = new Vector3(1.2f,1.2f,1.2f);
+            var imageTo = new Vector3(2f, 2f, 2f);
+            var gotiFrom = new Vector3(1.2f, 1.2f, 1.2f);
+            var gotiTo = new Vector3(0.6f, 0.6f, 0.6f);
             while (i <= 1.0f)
             {
-                image.rectTransform.localScale = Vector3.Lerp(o, a, i);
-                GotiImage.rectTransform.localScale = Vector3.Lerp(b, c, i);
+                image.rectTransform.localScale = Vector3.Lerp(imageFrom, imageTo, i);
+                GotiImage.rectTransform.localScale = Vector3.Lerp(gotiFrom, gotiTo, i);
                 i += Time.deltaTime * timeScale;
                 yield return null;
             }
-            image.rectTransform.localScale = a;
+            image.rectTransform.localScale = imageTo;
         }
     }
 }
