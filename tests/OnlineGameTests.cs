@@ -93,7 +93,7 @@ public class OnlineGameTests
     }
 
     [Fact]
-    public void Job1_OnlyTheSeatToPlayRollsASixRollsAgainTheThirdSixOrAnUnusableStackPassesTheTurn()
+    public void OnlyTheSeatToPlayRollsASixRollsAgainTheThirdSixOrAnUnusableStackPassesTheTurn()
     {
         Host();
         Assert.Contains("RedDice [button, off]", Game.Show());
@@ -111,7 +111,7 @@ public class OnlineGameTests
     }
 
     [Fact]
-    public void Job2_AClickMovesAGotiALoneOneMovesByItsOwnClickAndARemoteMoveEndsWhereItsMoverPutIt()
+    public void AClickMovesAGotiALoneOneMovesByItsOwnClickAndARemoteMoveEndsWhereItsMoverPutIt()
     {
         Host();
         Roll(6, 2);
@@ -139,7 +139,7 @@ public class OnlineGameTests
     }
 
     [Fact]
-    public void Job3_WithTwoValuesTheStackSelectionShowsBothAndThePickedOneIsPlayed()
+    public void WithTwoValuesTheStackSelectionShowsBothAndThePickedOneIsPlayed()
     {
         Host();
         Roll(6, 2);
@@ -168,7 +168,7 @@ public class OnlineGameTests
     }
 
     [Fact]
-    public void Job4_LandingOnTheOthersGotiOffTheSafeSquaresSendsItHomeAndGivesAnotherRoll()
+    public void LandingOnTheOthersGotiOffTheSafeSquaresSendsItHomeAndGivesAnotherRoll()
     {
         Host();
         Vector3 yellowHome = Goti(0, 0).transform.position, redHome = Goti(1, 0).transform.position;
@@ -186,11 +186,11 @@ public class OnlineGameTests
         Assert.False(Game.Until(() => bob.Count("STURN|1") > 1, 2));
     }
 
-    // A goti enters its home path only after its seat has captured: Job4's captures come first.
+    // A goti enters its home path only after its seat has captured: the capture test's captures come first.
     [Fact]
-    public void Job5_AGotiHomeGivesAnotherRollAndTheLastOneLeftEndsTheGameOnTheWinningScreen()
+    public void AGotiHomeGivesAnotherRollAndTheLastOneLeftEndsTheGameOnTheWinningScreen()
     {
-        Job4_LandingOnTheOthersGotiOffTheSafeSquaresSendsItHomeAndGivesAnotherRoll();
+        LandingOnTheOthersGotiOffTheSafeSquaresSendsItHomeAndGivesAnotherRoll();
         Roll(3);
         Turns(2);
         for (int t = 3; t <= 11; t++)
@@ -214,7 +214,7 @@ public class OnlineGameTests
     }
 
     [Fact]
-    public void Rule_OnlyMyIdRollsAndMovesTheTableIdShowsToTheHostAndALeaverShowsLeft()
+    public void OnlyMyIdRollsAndMovesTheTableIdShowsToTheHostAndALeaverShowsLeft()
     {
         Host();
         bob.Send("CTURN|1");
@@ -228,7 +228,7 @@ public class OnlineGameTests
     }
 
     [Fact]
-    public void Rule_ARemoteMoveTakesItsValueFromThatSeatsStackOnly()
+    public void ARemoteMoveTakesItsValueFromThatSeatsStackOnly()
     {
         Host();
         Roll(6, 6);
@@ -244,7 +244,7 @@ public class OnlineGameTests
     }
 
     [Fact]
-    public void Rule_AGotiOfASeatThatCapturedNobodyPassesItsHomePathAndGoesRound()
+    public void AGotiOfASeatThatCapturedNobodyPassesItsHomePathAndGoesRound()
     {
         Host();
         foreach (int d in new[] { 6, 6, 6, 6, 6, 6, 6, 6, 6, 2 }) bob.Send("CGOTI|" + d + "|1|Red|0");
@@ -254,7 +254,7 @@ public class OnlineGameTests
     }
 
     [Fact]
-    public void Rule_TheWinningScreenListsFourPlayersInFinishingOrder()
+    public void TheWinningScreenListsFourPlayersInFinishingOrder()
     {
         Login("Ann");
         var lobby = new[] { new Seat(4569), new Seat(4569), new Seat(4569) };
