@@ -437,7 +437,6 @@ public class GameSetup : MonoBehaviour {
 
 				loading.gameObject.SetActive(false);
 				SceneManager.LoadScene(1);
-				SceneManager.LoadScene(1);
 
 			}
 		}
